@@ -1,0 +1,12 @@
+namespace Fensania.Tutorial
+{
+    public class TutorialEventCondition : TutorialEvent
+    {
+        public TutorialEventCondition()
+            : base()
+        {
+        }
+
+        public string ConditionValue { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Fensania.Models
+{
+    public enum BlockMoveKind
+    {
+        Relocate = 0,
+        Animate = 1,
+        RelocateContinueAnimation = 2,
+    }
+}

@@ -1,0 +1,7 @@
+public enum BlockStateKind
+{
+    Highlighted = 0,
+    DetachWarned = 1,
+    Detached = 2,
+    ReadyForDestroy = 3
+}

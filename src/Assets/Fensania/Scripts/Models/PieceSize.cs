@@ -1,0 +1,9 @@
+namespace Fensania.Models
+{
+    public enum PieceSize
+    {
+        Small = 0,
+        Medium = 1,
+        Large = 2
+    }
+}

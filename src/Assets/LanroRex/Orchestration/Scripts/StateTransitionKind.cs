@@ -1,0 +1,8 @@
+namespace LanroRex.Orchestration
+{
+    public enum StateTransitionKind
+    {
+        Begin = 0,
+        End = 1
+    }
+}
