@@ -794,7 +794,7 @@ namespace Fensania.Core
                 {
                     if (tutorialMngr.IsAllowableCmd("DETACH_BLOCK"))
                     {
-                        DetachRandomFoundationBlock();
+                        DetachRandomFoundationBlock(true, null);
                     }
                 }
                 else

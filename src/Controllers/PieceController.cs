@@ -136,9 +136,11 @@ public class PieceController : MonoBehaviour {
 	}
 
 	private void OnTutorialBlockAdded(object sender, BlockEventArgs eventArgs) {
+		SpawnTutorialPieceBlock(eventArgs.Block);
 	}
 
 	private void OnTutorialBlockRemoved(object sender, BlockEventArgs eventArgs) {
+		DeleteTutorialPieceBlock(eventArgs.Block);
 	}
 
 	private void OnBlockMoved(object sender, BlockMoveEventArgs eventArgs) {
