@@ -941,6 +941,11 @@ namespace Fensania.Core
 
             set.Rotate(rotation);
 
+            if (set.Blocks.Any(block => !blockStack.IsInBounds(block.Location)))
+            {
+                return false;
+            }
+
             if (set.Intersects(blockStack.Pile))
             {
                 return false;
