@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine {
 	public class AudioSource : Behaviour {
-		public bool mute;
-
 		public bool isPlaying { get; private set; }
 
 		// Stand-in only: how often Play was called.
@@ -87,7 +85,6 @@ namespace UnityEngine {
 	}
 
 	public class Light : Behaviour {
-		public float intensity = 1f;
 	}
 
 	public struct RaycastHit {

@@ -14,10 +14,6 @@ namespace UnityEngine {
 		public static implicit operator Vector3(Vector2 v) {
 			return new Vector3(v.x, v.y, 0f);
 		}
-
-		public override string ToString() {
-			return "(" + this.x + ", " + this.y + ")";
-		}
 	}
 
 	public struct Vector3 {
@@ -97,10 +93,6 @@ namespace UnityEngine {
 			t = Mathf.Clamp01(t);
 			return a + (b - a) * t;
 		}
-
-		public override string ToString() {
-			return "(" + this.x.ToString("0.00") + ", " + this.y.ToString("0.00") + ", " + this.z.ToString("0.00") + ")";
-		}
 	}
 
 	public struct Quaternion {
@@ -172,10 +164,6 @@ namespace UnityEngine {
 
 		public static Color black {
 			get { return new Color(0f, 0f, 0f); }
-		}
-
-		public override string ToString() {
-			return "RGBA(" + this.r.ToString("0.00") + ", " + this.g.ToString("0.00") + ", " + this.b.ToString("0.00") + ", " + this.a.ToString("0.00") + ")";
 		}
 	}
 

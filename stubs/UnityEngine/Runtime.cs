@@ -13,7 +13,6 @@ namespace UnityEngine {
 		public static float timeScale = 1f;
 
 		public static float deltaTime { get; private set; }
-		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float fixedTime { get; private set; }
 		public static float fixedUnscaledTime { get; private set; }
@@ -21,9 +20,8 @@ namespace UnityEngine {
 		// A fixed frame step, so that runs repeat.
 		internal static void Advance(float frameSeconds) {
 			deltaTime = frameSeconds * timeScale;
-			time += deltaTime;
 			unscaledTime += frameSeconds;
-			fixedTime = time;
+			fixedTime += deltaTime;
 			fixedUnscaledTime = unscaledTime;
 		}
 	}

@@ -42,14 +42,12 @@ namespace UnityEngine.UI {
 	public class Slider : MonoBehaviour {
 		private float sliderValue;
 
-		public float minValue;
-		public float maxValue = 1f;
 		public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 
 		public float value {
 			get { return this.sliderValue; }
 			set {
-				float clamped = Math.Clamp(value, this.minValue, this.maxValue);
+				float clamped = Math.Clamp(value, 0f, 1f);
 				if (clamped != this.sliderValue) {
 					this.sliderValue = clamped;
 					this.onValueChanged.Invoke(clamped);
