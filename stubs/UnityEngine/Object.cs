@@ -492,7 +492,8 @@ namespace UnityEngine {
 			}
 		}
 
-		// A copy of the hierarchy: each component a new instance of its type, its fields copied as Unity serializes them.
+		// A copy of the hierarchy: each component a new instance of its type, its values and object references copied as
+		// Unity serializes them; runtime state (collections, listeners) starts anew.
 		internal static GameObject Clone(GameObject original, Transform parent, Vector3? position = null, Quaternion? rotation = null) {
 			Dictionary<object, object> map = new Dictionary<object, object>();
 			bool wasLoading = loading;
@@ -548,7 +549,8 @@ namespace UnityEngine {
 			for (Type type = source.GetType(); type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType) {
 				bool isEngineType = type.Assembly == typeof(PlayerLoop).Assembly;
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (isEngineType || field.IsPublic) {
+					bool isSerialized = field.FieldType.IsValueType || field.FieldType == typeof(string) || typeof(Object).IsAssignableFrom(field.FieldType);
+					if ((isEngineType || field.IsPublic) && isSerialized) {
 						object value = field.GetValue(source);
 						field.SetValue(target, value != null && map.TryGetValue(value, out object mapped) ? mapped : value);
 					}
