@@ -136,7 +136,7 @@ namespace Fensania.Play
             {
                 Console.WriteLine("stack: " + gameState.Controller.BlockStack.ToJSON());
                 Console.WriteLine("hero: level " + gameState.Controller.CurrentHeroLevel + ", steps " + gameState.Controller.CurrentHeroSteps);
-                Console.WriteLine("camera: " + gameState.CurrentCameraAngleOffset.ToString("0") + " degrees");
+                Console.WriteLine("camera: " + gameState.CurrentCameraAngleOffset.ToString("0") + " degrees, light " + (gameState.directionalLight.GetComponent<Light>().enabled ? "on" : "off"));
                 Console.WriteLine("sounds: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<AudioSource>()
                     .Select(source => source.name + " " + (source.name == "Music" ? (source.isPlaying ? "playing" : "off") : source.playCount + " played"))));
             }

@@ -170,7 +170,6 @@ namespace UnityEngine {
 
 		public Transform parent {
 			get { return this.parentTransform; }
-			set { this.SetParent(value); }
 		}
 
 		public void SetParent(Transform parent, bool worldPositionStays = true) {
