@@ -108,12 +108,17 @@ namespace Fensania.Play
             }
         }
 
-        // What a menu button does: its InputController method, with the button's argument.
+        // What a menu button does: the method it is wired to, on the active object that has it (InputController's first),
+        // with the button's argument.
         private static void Click(string methodName, string[] arguments)
         {
-            InputController inputController = UnityEngine.Object.FindObjectsOfType<InputController>().First();
-            MethodInfo method = typeof(InputController).GetMethod(methodName);
-            method.Invoke(inputController, arguments.Select(argument => (object)int.Parse(argument)).ToArray());
+            MonoBehaviour target = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().OrderBy(behaviour => !(behaviour is InputController))
+                .FirstOrDefault(behaviour => behaviour.GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly) != null);
+            if (target == null)
+            {
+                throw new ArgumentException("no button method " + methodName + " on screen");
+            }
+            target.GetType().GetMethod(methodName).Invoke(target, arguments.Select(argument => (object)int.Parse(argument)).ToArray());
         }
 
         private static void Show()
@@ -124,6 +129,12 @@ namespace Fensania.Play
             foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(text => text.text.Length > 0))
             {
                 Console.WriteLine("[" + text.name + "] " + text.text.TrimEnd().Replace("\n", "\n    "));
+            }
+
+            string[] buttons = UnityEngine.Object.FindObjectsOfType<Transform>().Select(transform => transform.name).Where(name => name.EndsWith("Button")).ToArray();
+            if (buttons.Length > 0)
+            {
+                Console.WriteLine("buttons: " + string.Join(", ", buttons));
             }
 
             GameObject logo = GameObject.Find("LanroRexLogo");

@@ -151,9 +151,10 @@ namespace Fensania.Play
         private static GameObject SettingsWindow(Transform canvas)
         {
             GameObject window = Panel("UserSettingsWindow", canvas, typeof(SettingsController));
-            foreach (string setting in new[] { "MouseTouchDragSensitivity", "DoubleClickTouchSensitivity", "RotationScreenThreshold" })
+            foreach ((string setting, string prompt) in new[] { ("MouseTouchDragSensitivity", "Mouse Drag Sensitivity"),
+                ("DoubleClickTouchSensitivity", "Double Click Sensitivity"), ("RotationScreenThreshold", "Rotation Screen Threshold") })
             {
-                Label(setting + "PromptText", window.transform);
+                Label(setting + "PromptText", window.transform, prompt);
                 Ui(setting + "Slider", window.transform, 200, 20, typeof(Slider));
                 Label(setting + "Text", window.transform);
             }

@@ -67,7 +67,7 @@ namespace UnityEngine {
 		}
 
 		public static string persistentDataPath { get; set; } =
-			Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "LanroRex", "Fensania");
+			Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "LanroRex", "Fensania");
 
 		// Stand-in only: the player loop ends once the game has quit.
 		public static bool hasQuit { get; set; }

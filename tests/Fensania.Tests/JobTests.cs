@@ -294,10 +294,18 @@ namespace Fensania.Tests
             Assert.Equal("Paused", run.Text("GamePausedText"));
             run.Seconds(2f);
             Assert.Equal(piece, run.PieceAt);
-            run.Key(KeyCode.Escape);
+            run.Click("OnShowUserSettingsDialog");
+            Get<Slider>("MouseTouchDragSensitivitySlider").value = 0.9f;
+            run.Key(KeyCode.Escape); // resuming closes every window over the play panel, and the settings are kept
             Assert.Null(GameObject.Find("GamePausedPanel"));
+            Assert.NotNull(GameObject.Find("GamePlayPanel"));
+            Assert.Contains("\"MouseTouchDragSensitivity\":90", PlayerPrefs.GetString("UserSettings"));
             run.Seconds(1.5f);
             Assert.NotEqual(piece, run.PieceAt);
+            run.Click("OnTogglePauseGameClick");
+            run.Click("OnNavigateBackClick");
+            run.Click("OnTogglePauseGameClick"); // the paused panel is already closed
+            Assert.NotNull(GameObject.Find("GamePlayPanel"));
             run.Click("OnTogglePauseGameClick");
             run.Click("OnEndGameClick");
             Assert.NotNull(GameObject.Find("MainMenuPanel"));

@@ -112,7 +112,7 @@ public class GameState : MonoBehaviour
     public void SetModeRunning()
     {
         Time.timeScale = 1f;
-        WindowManager.Close(EventSystem.current);
+        CloseWindowsDownTo(gamePlayPanel);
         gameMode = GameMode.Running;
     }
 
@@ -124,16 +124,9 @@ public class GameState : MonoBehaviour
 
     public void NavigateBack()
     {
-        GameObject shownPanel = WindowManager.GetCurrentShown();
-
-        if (shownPanel != mainMenuPanel)
+        if (WindowManager.GetCurrentShown() != mainMenuPanel)
         {
-            WindowManager.Close(EventSystem.current);
-        }
-
-        if (shownPanel == userSettingsWindow)
-        {
-            SaveUserSettings();
+            CloseWindow();
         }
     }
 
@@ -194,7 +187,7 @@ public class GameState : MonoBehaviour
 
         Controller.Start();
 
-        CloseWindowsDownToMainMenu();
+        CloseWindowsDownTo(mainMenuPanel);
         WindowManager.Show(gamePlayPanel, EventSystem.current, null);
         gameMode = GameMode.Running;
     }
@@ -203,16 +196,27 @@ public class GameState : MonoBehaviour
     {
         StopTutorial();
         Time.timeScale = 1f;
-        CloseWindowsDownToMainMenu();
+        CloseWindowsDownTo(mainMenuPanel);
         gameMode = GameMode.PreGame;
     }
 
-    private void CloseWindowsDownToMainMenu()
+    private void CloseWindowsDownTo(GameObject panel)
     {
-        while (WindowManager.GetCurrentShown() != mainMenuPanel)
+        while (WindowManager.GetCurrentShown() != panel)
         {
-            WindowManager.Close(EventSystem.current);
+            CloseWindow();
         }
+    }
+
+    // The settings are saved whenever their window closes
+    private void CloseWindow()
+    {
+        if (WindowManager.GetCurrentShown() == userSettingsWindow)
+        {
+            SaveUserSettings();
+        }
+
+        WindowManager.Close(EventSystem.current);
     }
 
     private void OnGameOver(object sender, GameOverEventArgs e)
