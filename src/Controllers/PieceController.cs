@@ -156,6 +156,10 @@ public class PieceController : MonoBehaviour {
 		}
 	}
 
+	private void OnTutorialBlockMoved(object sender, BlockMoveEventArgs eventArgs) {
+		DrawTutorialPieceBlock((Block)sender);
+	}
+
 	private void OnBlockInSequence(object sender, BlockEventArgs eventArgs) {
 		HighlightPieceBlock(eventArgs.Block);
 	}
@@ -214,7 +218,7 @@ public class PieceController : MonoBehaviour {
 			gameObject.transform.localScale = new Vector3(gameState.blockScale, gameState.blockScale, gameState.blockScale);
 			pieceBlock = new PieceBlock(block, gameObject);
 			tutorialPieceBlocks.Add(pieceBlock);
-			block.Moved += OnBlockMoved;
+			block.Moved += OnTutorialBlockMoved;
 		}
 		DrawTutorialPieceBlock(block);
 	}
@@ -261,7 +265,7 @@ public class PieceController : MonoBehaviour {
 		if (pieceBlock != null) {
 			Destroy(pieceBlock.GameObject);
 			tutorialPieceBlocks.Remove(pieceBlock);
-			block.Moved -= OnBlockMoved;
+			block.Moved -= OnTutorialBlockMoved;
 		}
 	}
 

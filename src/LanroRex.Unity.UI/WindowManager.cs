@@ -36,6 +36,9 @@ namespace LanroRex.Unity.UI {
 			WindowStackItem windowStackItem = windowStack.Peek();
 			windowStackItem.Panel.SetActive(false);
 			windowStack.Pop();
+			if (windowStack.Count == 0) {
+				return;
+			}
 
 			// Show and select the next panel down
 			windowStackItem = windowStack.Peek();

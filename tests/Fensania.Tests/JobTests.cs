@@ -318,6 +318,8 @@ namespace Fensania.Tests
             run.Click("OnNavigateBackToMainClick");
             Assert.Equal(GameMode.PreGame, run.State.Mode);
             Assert.NotNull(GameObject.Find("MainMenuPanel"));
+            while (LanroRex.Unity.UI.WindowManager.GetCurrentShown() != null) LanroRex.Unity.UI.WindowManager.Close(UnityEngine.EventSystems.EventSystem.current); // the last window closes too
+            Assert.Null(GameObject.Find("MainMenuPanel"));
         }
 
         [Fact]
@@ -363,6 +365,10 @@ namespace Fensania.Tests
             run.Click("OnStartTutorialClick");
             run.Seconds(4.5f);
             Assert.Equal("4, 3, 8 4, 4, 8", string.Join(" ", run.Controller.BlockStack.TutorialPiece.Blocks.Select(block => block.Location)));
+            Block outline = run.Controller.BlockStack.TutorialPiece.Blocks.First();
+            outline.Move(new BlockStackVector(0, 0, 1)); // the wireframe follows its block
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), at => at.name == "WireframeBlock(Clone)" && at.position == run.State.BlockStackLocationToGlobal(outline.Location));
+            outline.Move(new BlockStackVector(0, 0, -1));
             run.Seconds(2.6f);
             run.Key(KeyCode.Space); // neither dropping nor turning yet
             run.Key(KeyCode.RightArrow, KeyCode.LeftAlt);

@@ -346,7 +346,7 @@ namespace Fensania.Tests
         public void TutorialRestrictionsAllowOnlyTheirCommands()
         {
             TutorialManager tutorial = new TutorialManager("LinuxPlayer", false);
-            tutorial.LoadTutorialFromXml(Xml("type='restriction' cmds='ROTATE_PIECE,MOVE_PIECE'", "type='condition' action='MERGE_WITH_PILE'"));
+            tutorial.LoadTutorialFromXml(Xml("type='restriction' cmds='ROTATE_PIECE,MOVE_PIECE'", "type='condition' action='MERGE_WITH_PILE'", "type='restriction'"));
             tutorial.Start();
             Assert.True(tutorial.IsAllowableCmd("DROP_PIECE"));
             tutorial.NextEvent(0f);
@@ -358,6 +358,10 @@ namespace Fensania.Tests
             tutorial.SetEventConditionComplete();
             Assert.False(tutorial.IsAllowableCmd("MOVE_PIECE"));
             Assert.True(tutorial.IsAllowableCmd("NO_CMD"));
+            // A restriction with no commands of its own keeps the one before it.
+            tutorial.NextEvent(0f);
+            Assert.True(tutorial.IsAllowableCmd("MOVE_PIECE"));
+            Assert.False(tutorial.IsAllowableCmd("DROP_PIECE"));
         }
 
         [Fact]

@@ -246,8 +246,9 @@ public class TutorialManager
             if (restrictedCmdList == null)
             {
                 // if there is no new restriction defined, use the previous
-                if (restrictedCommands != null)
-                    tutorialEvent.RestrictionList.AddRange(restrictedCommands);
+                TutorialEventRestriction previousRestriction = tutorialEvents.FindLast(e => e is TutorialEventRestriction) as TutorialEventRestriction;
+                if (previousRestriction != null)
+                    tutorialEvent.RestrictionList.AddRange(previousRestriction.RestrictionList);
                 return tutorialEvent;
             }
             string convertString = restrictedCmdList.Value;
