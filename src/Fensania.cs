@@ -428,7 +428,7 @@ namespace Fensania.Core
                             BlockInSequence.Invoke(this, new BlockEventArgs(block));
                         }
 
-                        int blocksBelow = blockStack.Blocks.Where(block2 => block2.Location.Row == block.Location.Row && block2.Location.Col == block.Location.Col && block2.Location.Level < block.Location.Level).Count();
+                        int blocksBelow = blockStack.Blocks.Where(other => other.Location.Row == block.Location.Row && other.Location.Col == block.Location.Col && other.Location.Level < block.Location.Level).Count();
 
                         if (blocksBelow == 0)
                         {
@@ -728,8 +728,8 @@ namespace Fensania.Core
                     if (targetFound)
                     {
                         route = new PathSet();
-                        Path pathToStartPointNorth = target;
-                        route.AddPath(pathToStartPointNorth);
+                        Path current = target;
+                        route.AddPath(current);
                         int guard = 1;
                         bool done = false;
 
@@ -737,25 +737,25 @@ namespace Fensania.Core
                         {
                             Path next = null;
 
-                            next = GetNextPathIfShorter(next, masterPathSet, pathToStartPointNorth, BlockStackVector.North(), blockStackIndex);
-                            next = GetNextPathIfShorter(next, masterPathSet, pathToStartPointNorth, BlockStackVector.South(), blockStackIndex);
-                            next = GetNextPathIfShorter(next, masterPathSet, pathToStartPointNorth, BlockStackVector.East(), blockStackIndex);
-                            next = GetNextPathIfShorter(next, masterPathSet, pathToStartPointNorth, BlockStackVector.West(), blockStackIndex);
+                            next = GetNextPathIfShorter(next, masterPathSet, current, BlockStackVector.North(), blockStackIndex);
+                            next = GetNextPathIfShorter(next, masterPathSet, current, BlockStackVector.South(), blockStackIndex);
+                            next = GetNextPathIfShorter(next, masterPathSet, current, BlockStackVector.East(), blockStackIndex);
+                            next = GetNextPathIfShorter(next, masterPathSet, current, BlockStackVector.West(), blockStackIndex);
 
                             if (next == null)
                             {
                                 break;
                             }
 
-                            pathToStartPointNorth = next;
-                            route.InsertPath(pathToStartPointNorth);
+                            current = next;
+                            route.InsertPath(current);
 
                             if (++guard > 100)
                             {
                                 throw new Exception("Bug found! Too many paths added to route. Most likely caught in an infinite loop.");
                             }
 
-                            if (pathToStartPointNorth == origin)
+                            if (current == origin)
                             {
                                 done = true;
                             }

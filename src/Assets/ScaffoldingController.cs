@@ -24,7 +24,7 @@ public class ScaffoldingController : MonoBehaviour
         sb.Append("\"ScaffoldingBlocks\" : [ ");
 
         bool first = true;
-        foreach (var sb2 in scaffoldingBlocks)
+        foreach (var scaffoldingBlock in scaffoldingBlocks)
         {
             if (first)
             {
@@ -39,9 +39,9 @@ public class ScaffoldingController : MonoBehaviour
 
             sb.Append("\"Location\" : ");
             sb.Append("{ ");
-            sb.Append("\"Row\" : " + sb2.Location.Row + ", ");
-            sb.Append("\"Col\" : " + sb2.Location.Col + ", ");
-            sb.Append("\"Level\" : " + sb2.Location.Level + " ");
+            sb.Append("\"Row\" : " + scaffoldingBlock.Location.Row + ", ");
+            sb.Append("\"Col\" : " + scaffoldingBlock.Location.Col + ", ");
+            sb.Append("\"Level\" : " + scaffoldingBlock.Location.Level + " ");
             sb.Append("} ");
 
             sb.Append("}");

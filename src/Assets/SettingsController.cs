@@ -35,11 +35,11 @@ public class SettingsController : MonoBehaviour
         gameState = GameObject.Find("Game").GetComponent<GameState>();
 
         mouseTouchDragSensitivitySlider = GameObject.Find("MouseTouchDragSensitivitySlider").GetComponent<Slider>();
-        mouseTouchDragSensitivitySlider.onValueChanged.AddListener(delegate (float value) { OnMouseTouchDragSenstivityValueChanged(value); });
+        mouseTouchDragSensitivitySlider.onValueChanged.AddListener(delegate (float value) { OnMouseTouchDragSensitivityValueChanged(value); });
         mouseTouchDragSensitivityText = GameObject.Find("MouseTouchDragSensitivityText").GetComponent<Text>();
 
         doubleClickTouchSensitivitySlider = GameObject.Find("DoubleClickTouchSensitivitySlider").GetComponent<Slider>();
-        doubleClickTouchSensitivitySlider.onValueChanged.AddListener(delegate (float value) { OnDoubleClickTouchSenstivityValueChanged(value); });
+        doubleClickTouchSensitivitySlider.onValueChanged.AddListener(delegate (float value) { OnDoubleClickTouchSensitivityValueChanged(value); });
         doubleClickTouchSensitivityText = GameObject.Find("DoubleClickTouchSensitivityText").GetComponent<Text>();
 
         rotationScreenThresholdSlider = GameObject.Find("RotationScreenThresholdSlider").GetComponent<Slider>();
@@ -108,7 +108,7 @@ public class SettingsController : MonoBehaviour
         applicationVersionText.text = "Version " + Application.version;
     }
 
-    private void OnMouseTouchDragSenstivityValueChanged(float value)
+    private void OnMouseTouchDragSensitivityValueChanged(float value)
     {
         // value is between 0.0f and 1.0f
         // scale it to 0 to 100
@@ -118,7 +118,7 @@ public class SettingsController : MonoBehaviour
         mouseTouchDragSensitivityText.text = i.ToString();
     }
 
-    private void OnDoubleClickTouchSenstivityValueChanged(float value)
+    private void OnDoubleClickTouchSensitivityValueChanged(float value)
     {
         float f = value * 100f;
         int i = (int)f;

@@ -88,11 +88,11 @@ public class PieceController : MonoBehaviour {
 		// value is divided by 2 because the block scale is relatively 0.0 to 1.0, where 0.0 creates an invisible wall and 1.0 makes a wall on each side
 		float scale = gameState.blockScale * 0.5f;
 
-		Bounds type = new Bounds(targetVectorValue, new Vector3(scale, scale, scale));
+		Bounds targetBounds = new Bounds(targetVectorValue, new Vector3(scale, scale, scale));
 
 		PileController pileController = GameObject.Find("Pile").GetComponent<PileController>();
 
-		return !pileController.IsPileCollision(type);
+		return !pileController.IsPileCollision(targetBounds);
 	}
 
 	public string PieceBlocksToJSON() { // creates a representation of the piece blocks in a JSON-like (but not quite actual JSON) format.
@@ -146,7 +146,7 @@ public class PieceController : MonoBehaviour {
 	private void OnBlockMoved(object sender, BlockMoveEventArgs eventArgs) {
 		Block block = (Block)sender;
 		if (eventArgs.BlockMoveKind == BlockMoveKind.RelocateContinueAnimation) {
-			RelocateContinueAnimnationPieceBlock(block);
+			RelocateContinueAnimationPieceBlock(block);
 		}
 		else if (eventArgs.BlockMoveKind == BlockMoveKind.Animate) {
 			AnimatePieceBlock(block);
@@ -239,12 +239,12 @@ public class PieceController : MonoBehaviour {
 	private void AnimatePieceBlock(Block block) {
 		PieceBlock pieceBlock = GetPieceBlock(block);
 		Vector3 targetPosition = gameState.BlockStackLocationToGlobal(pieceBlock.Block.Location);
-		IEnumerable<Vector3> reg = PathDirect.GetPath(pieceBlock.GameObject.transform.position, targetPosition);
+		IEnumerable<Vector3> path = PathDirect.GetPath(pieceBlock.GameObject.transform.position, targetPosition);
 		var pathAnimator = pieceBlock.GameObject.GetComponent<PathAnimator>();
-		pathAnimator.Animate(reg);
+		pathAnimator.Animate(path);
     }
 
-	private void RelocateContinueAnimnationPieceBlock(Block block) {
+	private void RelocateContinueAnimationPieceBlock(Block block) {
 		PieceBlock pieceBlock = GetPieceBlock(block);
 		Vector3 targetPosition = gameState.BlockStackLocationToGlobal(pieceBlock.Block.Location);
 		var pathAnimator = pieceBlock.GameObject.GetComponent<PathAnimator>();

@@ -24,8 +24,8 @@ public class HeroController : MonoBehaviour {
 
   private List<HeroBlock> heroBlocks = new List<HeroBlock>();
   private List<HeroBlock> detachedBlocks = new List<HeroBlock>();
-  private float cummulativeRotation = 0;
-  private int cummulativeFlips = 0;
+  private float cumulativeRotation = 0;
+  private int cumulativeFlips = 0;
   private bool fensaniaFacingForward = true; // start off facing forward
   private System.Random random = new System.Random();
   private float timeSinceLastMovement = 0;
@@ -93,7 +93,7 @@ public class HeroController : MonoBehaviour {
     Block block = (Block)sender;
 
     if (eventArgs.BlockMoveKind == BlockMoveKind.RelocateContinueAnimation) {
-      this.RelocateContinueAnimnationHeroBlock(block);
+      this.RelocateContinueAnimationHeroBlock(block);
     } else if (eventArgs.BlockMoveKind == BlockMoveKind.Animate) {
       this.AnimateHeroBlock(block);
     } else {
@@ -135,7 +135,7 @@ public class HeroController : MonoBehaviour {
   // Event handler for when Controller detects need to spin the entire Fensania
   // to compensate for rotated camera position.
   private void OnCameraRotated(object sender, CameraEventArgs e) {
-    this.cummulativeRotation += e.RotationAngle;
+    this.cumulativeRotation += e.RotationAngle;
     foreach (Block block in this.gameState.Controller.BlockStack.Hero.Blocks) {
       this.RotateHeroBlock(e.RotationAngle, block);
     }
@@ -152,7 +152,7 @@ public class HeroController : MonoBehaviour {
         gameState.DoesFensaniaFaceForwardForMoveVector(e.BSV);
 
     if (newDirectionFacesForward != this.fensaniaFacingForward) {
-      cummulativeFlips++;
+      cumulativeFlips++;
       this.fensaniaFacingForward = newDirectionFacesForward;
 
       foreach (Block block in
@@ -274,7 +274,7 @@ public class HeroController : MonoBehaviour {
     pathAnimator.Animate(path);
   } // AnimateHeroBlock()
 
-  private void RelocateContinueAnimnationHeroBlock(Block block) {
+  private void RelocateContinueAnimationHeroBlock(Block block) {
     HeroBlock heroBlock = this.GetHeroBlock(block);
 
     Vector3 destinationVector =
@@ -285,7 +285,7 @@ public class HeroController : MonoBehaviour {
 
     // Relocate to the destination.
     pathAnimator.RelocateContinueAnimation(destinationVector);
-  } // RelocateContinueAnimnationHeroBlock()
+  } // RelocateContinueAnimationHeroBlock()
 
   private void DeleteHeroBlock(Block block) {
     // Lookup block in list of known hero blocks; destroy it if it's found.

@@ -1114,7 +1114,7 @@ public class InputController : MonoBehaviour
         return null;
     }
 
-    private BlockStackVector MapDirectionBasedOnCameraRotation(BlockStackVector csv)
+    private BlockStackVector MapDirectionBasedOnCameraRotation(BlockStackVector vector)
     {
         var cameraAngle = (int) Math.Round(gameState.CurrentCameraAngleOffset / 90);
         cameraAngle %= 4;
@@ -1126,20 +1126,20 @@ public class InputController : MonoBehaviour
 
         if (cameraAngle % 2 == 0 && cameraAngle % 4 != 0)
         {
-            return new BlockStackVector(csv.RowTranslation * -1, csv.ColTranslation * -1, csv.LevelTranslation);
+            return new BlockStackVector(vector.RowTranslation * -1, vector.ColTranslation * -1, vector.LevelTranslation);
         }
         else
         if (cameraAngle % 4 == 0)
         {
-            return new BlockStackVector(csv.RowTranslation, csv.ColTranslation, csv.LevelTranslation);
+            return new BlockStackVector(vector.RowTranslation, vector.ColTranslation, vector.LevelTranslation);
         }
         else
         if (cameraAngle % 3 == 0)
         {
-            return new BlockStackVector(csv.ColTranslation, csv.RowTranslation * -1, csv.LevelTranslation);
+            return new BlockStackVector(vector.ColTranslation, vector.RowTranslation * -1, vector.LevelTranslation);
         }
 
-        return new BlockStackVector(csv.ColTranslation * -1, csv.RowTranslation, csv.LevelTranslation);
+        return new BlockStackVector(vector.ColTranslation * -1, vector.RowTranslation, vector.LevelTranslation);
     }
 
     private void ResizeBlockStack(int newRows, int newCols)

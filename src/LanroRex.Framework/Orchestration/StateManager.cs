@@ -63,8 +63,8 @@ namespace LanroRex.Orchestration {
 				DoEndState(stateKind);
 			}
 			else {
-				StateTransition receiptTransition = new StateTransition(stateKind, StateTransitionKind.End, occurInSeconds);
-				this.stateTransitionQueue.Add(receiptTransition);
+				StateTransition stateTransition = new StateTransition(stateKind, StateTransitionKind.End, occurInSeconds);
+				this.stateTransitionQueue.Add(stateTransition);
 			}
 		}
 

@@ -137,12 +137,12 @@ namespace Fensania.Core
                     planeIndex = 0;
                 }
             }
-            FensaniaPlane belowPlane = pieceKindPlanes[planeIndex];
+            FensaniaPlane targetPlane = pieceKindPlanes[planeIndex];
 
             // Rotate to the new plane.
-            var belowPlaneRotations = FensaniaGeometry.GetRotations(piece.Plane, belowPlane).ToList();
-            piece.Rotate(belowPlaneRotations[1]);
-            piece.Plane = belowPlane;
+            var targetPlaneRotations = FensaniaGeometry.GetRotations(piece.Plane, targetPlane).ToList();
+            piece.Rotate(targetPlaneRotations[1]);
+            piece.Plane = targetPlane;
             piece.FacingDirectionRotations = 0;
 
             // Finalize the location within the block stack that it will appear.

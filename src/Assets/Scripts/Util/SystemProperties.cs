@@ -40,7 +40,7 @@ public class SystemProperties {
 	public bool isMobileDevice { get; set; }
 
 	public static class InputMethodStrings {
-		public static string JOYTSTICK = "Joystick";
+		public static string JOYSTICK = "Joystick";
 		public static string MOUSE = "Mouse";
 		public static string KEYBOARD = "Keyboard";
 		public static string TOUCH = "Touch";
@@ -48,7 +48,7 @@ public class SystemProperties {
 	}
 
 	public bool IsInputMethodSupported(string inputMethod) {
-		if (inputMethod.Equals(InputMethodStrings.JOYTSTICK, StringComparison.InvariantCultureIgnoreCase) && this.hasJoystick) {
+		if (inputMethod.Equals(InputMethodStrings.JOYSTICK, StringComparison.InvariantCultureIgnoreCase) && this.hasJoystick) {
 			return true;
 		}
 		if (inputMethod.Equals(InputMethodStrings.MOUSE, StringComparison.InvariantCultureIgnoreCase) && this.hasMouse) {
