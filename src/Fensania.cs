@@ -325,7 +325,7 @@ namespace Fensania.Core
 
             if (tutorialMngr.TutorialIsRunning && startLocation != null && pieceKind != null && rotationPlane != null)
             {
-                piece = PieceFactory.GeneratePiece((PieceKind)pieceKind, blockStack, startLocation, (int)rotationPlane);
+                piece = PieceFactory.GeneratePiece((PieceKind)pieceKind, blockStack, startLocation, rotationPlane);
             }
             else if (RandomPieceKind && pieceKind == null)
             {
@@ -858,14 +858,11 @@ namespace Fensania.Core
 
         private IEnumerable<Path> GetCandidateDestinations(Path origin, PathSet pathSet)
         {
-            IEnumerable<Path> destinations;
-            destinations = pathSet.Paths
+            return pathSet.Paths
                 .Where(path => path.Level > origin.Level)
                 .OrderByDescending(path => path.Level)
                 .ThenBy(path => Math.Abs(path.Row - origin.Row))
                 .ThenBy(path => Math.Abs(path.Col - origin.Col));
-
-            return destinations;
         }
 
         private void ExplorePath(Path current, Path explore, List<Path> queue)

@@ -23,7 +23,7 @@ namespace Fensania.Models
                 return this.FacingDirectionRotations + 1;
             }
             if (this.FacingDirectionRotations == 0)
-                return (3);
+                return 3;
             return this.FacingDirectionRotations - 1;
         }
 

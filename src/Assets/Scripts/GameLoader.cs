@@ -63,7 +63,7 @@ public class GameLoader : MonoBehaviour {
     IEnumerator FadeAndZoomLogo()
     {
         yield return new WaitForFixedUpdate();        
-        Image logoImage = (Image)lanroRexLogo.GetComponent<Image>();
+        Image logoImage = lanroRexLogo.GetComponent<Image>();
         float startTime = Time.unscaledTime;
         float deltaTime = 0;
         Color currentCol = logoImage.color;

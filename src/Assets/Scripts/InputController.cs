@@ -1204,7 +1204,7 @@ public class InputController : MonoBehaviour
     {
         var percent = (100 - gameState.UserSettings.MouseTouchDragSensitivity) / 100.0f;
 
-        return (float) FensaniaUtil.GetPercentOfRangeValue(
+        return FensaniaUtil.GetPercentOfRangeValue(
             MIN_PIECE_DRAG_PIXELS_PER_GRID_SPACE, 
             MAX_PIECE_DRAG_PIXELS_PER_GRID_SPACE, 
             percent
@@ -1216,7 +1216,7 @@ public class InputController : MonoBehaviour
         // Convert setting value to float between 0 and 1
         var percent = this.gameState.UserSettings.RotationScreenThreshold / 100.0f;
         
-        return (float) FensaniaUtil.GetPercentOfRangeValue(
+        return FensaniaUtil.GetPercentOfRangeValue(
             MIN_ROTATION_SCREEN_THRESHOLD,
             MAX_ROTATION_SCREEN_THRESHOLD,
             percent

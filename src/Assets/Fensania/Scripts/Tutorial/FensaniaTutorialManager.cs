@@ -251,10 +251,9 @@ public class TutorialManager
                     tutorialEvent.RestrictionList.AddRange(previousRestriction.RestrictionList);
                 return tutorialEvent;
             }
-            string convertString = restrictedCmdList.Value;
-            string[] csCmds = convertString.Split(new[] { ",", }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < csCmds.Length; i++)
-                tutorialEvent.RestrictionList.Add(csCmds[i]);
+            string[] commands = restrictedCmdList.Value.Split(new[] { ",", }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < commands.Length; i++)
+                tutorialEvent.RestrictionList.Add(commands[i]);
             return tutorialEvent;
         }
 
