@@ -13,7 +13,7 @@ public class GameState : MonoBehaviour
 {
     static readonly string USER_SETTINGS_KEY = "UserSettings";
     static readonly string HIGH_SCORE_LIST_KEY = "HighScoreList";
-    static readonly int MAX_HIGH_SCORES = 3; // The high scores dialog shows the top 3
+    public static readonly int MAX_HIGH_SCORES = 3; // The high scores dialog shows the top 3
 
     private GameMode gameMode = GameMode.PreGame;
     private float cameraRotationDirection;

@@ -37,7 +37,7 @@ public class HighScoresController : MonoBehaviour {
 
 		int highScoreIndex = highScores.Count - 1;
 
-		for (int rank = 0; rank < 3; rank++) {
+		for (int rank = 0; rank < GameState.MAX_HIGH_SCORES; rank++) {
 			GameObject rankGameObject = GameObject.Find("HighScoreRankText" + (rank + 1));
 			GameObject dateGameObject = GameObject.Find("HighScoreDateText" + (rank + 1));
 			GameObject stepsGameObject = GameObject.Find("HighScoreStepsText" + (rank + 1));
@@ -79,7 +79,7 @@ public class HighScoresController : MonoBehaviour {
 	/// <param name="rankIndex">Rank index.</param>
 	private Color GetTextColor(int rankIndex) {
 		if (this.gameState.NewHighScoreIndex.HasValue) {
-			if (rankIndex == this.gameState.NewHighScoreIndex.GetValueOrDefault() && this.gameState.NewHighScoreIndex.HasValue) {
+			if (rankIndex == this.gameState.NewHighScoreIndex) {
 				return this.highlightColor;
 			}
 			else {
