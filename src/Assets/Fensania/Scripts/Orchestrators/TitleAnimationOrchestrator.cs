@@ -191,8 +191,8 @@ public class TitleAnimationOrchestrator : MonoBehaviour
 
     private void Start()
     {
-        this.stateManager.StateStarted += new EventHandler<StateEventArgs<TitleAnimationStateKind>>(OnStateStarted);
-        this.stateManager.StateEnded += new EventHandler<StateEventArgs<TitleAnimationStateKind>>(OnStateEnded);
+        this.stateManager.StateStarted += OnStateStarted;
+        this.stateManager.StateEnded += OnStateEnded;
 
         this.rtHero = this.hero.GetComponent<RectTransform>();
         this.animatorHero = this.hero.GetComponent<Animator>();
@@ -200,11 +200,11 @@ public class TitleAnimationOrchestrator : MonoBehaviour
         this.rtBlock = this.block.GetComponent<RectTransform>();
 
         PathAnimator paBlock = this.block.GetComponent<PathAnimator>();
-        paBlock.Ended += new EventHandler<EventArgs>(OnBlockPathAnimatorEnded);
+        paBlock.Ended += OnBlockPathAnimatorEnded;
 
         PathAnimator paHero = this.hero.GetComponent<PathAnimator>();
-        paHero.WaypointReached += new EventHandler<WaypointEventArgs>(OnHeroPathAnimatorWaypointReached);
-        paHero.Ended += new EventHandler<EventArgs>(OnHeroPathAnimatorEnded);
+        paHero.WaypointReached += OnHeroPathAnimatorWaypointReached;
+        paHero.Ended += OnHeroPathAnimatorEnded;
 
         this.SetToInitialState();
 

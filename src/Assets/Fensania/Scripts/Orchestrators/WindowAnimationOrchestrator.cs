@@ -94,8 +94,8 @@ public class WindowAnimationOrchestrator : MonoBehaviour
 
     private void Start()
     {
-        this.stateManager.StateStarted += new EventHandler<StateEventArgs<WindowAnimationStateKind>>(OnStateStarted);
-        this.stateManager.StateEnded += new EventHandler<StateEventArgs<WindowAnimationStateKind>>(OnStateEnded);
+        this.stateManager.StateStarted += OnStateStarted;
+        this.stateManager.StateEnded += OnStateEnded;
 
         this.rtWindowPanel = this.windowPanel.GetComponent<RectTransform>();
         this.imgWindowPanel = this.windowPanel.GetComponent<Image>();
@@ -212,7 +212,7 @@ public class WindowAnimationOrchestrator : MonoBehaviour
         this.rtTile.anchoredPosition = startingAnchoredPosition;
 
         PathAnimator paTile = goTile.GetComponent<PathAnimator>();
-        paTile.Ended += new EventHandler<EventArgs>(OnPathAnimatorEnded);
+        paTile.Ended += OnPathAnimatorEnded;
         paTile.SetPath(PathDirect.GetPath(new Vector3(startingAnchoredPosition.x, startingAnchoredPosition.y, 0.0f), new Vector3(endingAnchoredPosition.x, endingAnchoredPosition.y, 0.0f)));
         paTile.StartAnimation();
     }
