@@ -7,8 +7,8 @@ using Xunit;
 
 namespace Fensania.Tests
 {
-    // One short test a job of ../shared/DESIGN.md, run from the start as the program joins it.
-    public class JobTests
+    // One short test for each thing the game does, run from the start as the program joins it.
+    public class FeatureTests
     {
         [Fact]
         public void LaunchFadesInTheLogoFlashesTheLoadingTextAndLoadsTheMainMenu()

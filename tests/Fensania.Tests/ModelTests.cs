@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Fensania.Tests
 {
-    // The rules the jobs rest on, checked on the models, the controller and the managers without the scene.
+    // The rules the game rests on, checked on the models, the controller and the managers without the scene.
     public class ModelTests
     {
         private static readonly BlockStackVector Down = new BlockStackVector(0, 0, -1);
