@@ -279,6 +279,10 @@ namespace Fensania.Tests
             {
                 run.Click("OnHighScoresClick");
                 Assert.True(run.StepUntil(() => run.Text("HighScoreStepsText1")?.Length > 0)); // once the tiles slid in
+                Image dialog = Get<Image>("HighScoresDialogPanel");
+                Assert.True(dialog.color.a < 1f); // it fades in, and the tiles are gone
+                Assert.True(run.StepUntil(() => dialog.color.a >= 1f, 2f));
+                Assert.Null(GameObject.Find("HighScoresWindow").transform.Find("Tile(Clone)"));
                 Assert.Equal(new[] { "2", "1", "-" }, new[] { 1, 2, 3 }.Select(rank => run.Text("HighScoreStepsText" + rank)));
             }
         }

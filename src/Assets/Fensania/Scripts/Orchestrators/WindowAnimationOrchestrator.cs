@@ -71,7 +71,7 @@ public class WindowAnimationOrchestrator : MonoBehaviour
         }
         else if (e.StateKind == WindowAnimationStateKind.WindowAppearing)
         {
-            this.imgWindowPanel.color = new Color(this.imgWindowPanel.color.r, this.imgWindowPanel.color.g, this.imgWindowPanel.color.b, 1.0f);
+            this.imgWindowPanel.color = new Color(this.imgWindowPanel.color.r, this.imgWindowPanel.color.g, this.imgWindowPanel.color.b, 0.0f);
             this.windowPanel.SetActive(true);
         }
     }
@@ -83,7 +83,10 @@ public class WindowAnimationOrchestrator : MonoBehaviour
             foreach (GameObject tile in this.tiles)
             {
                 tile.SetActive(false);
+                GameObject.Destroy(tile);
             }
+
+            this.tiles.Clear();
         }
         else if (e.StateKind == WindowAnimationStateKind.WindowAppearing)
         {
@@ -140,7 +143,7 @@ public class WindowAnimationOrchestrator : MonoBehaviour
     {
         if (this.stateManager.States.Contains(WindowAnimationStateKind.WindowAppearing) == true)
         {
-            if (this.imgWindowPanel.color.a != 1.0f)
+            if (this.imgWindowPanel.color.a < 1.0f)
             {
                 this.timeSinceLastWindowPanelAlphaChange += Time.deltaTime;
 
