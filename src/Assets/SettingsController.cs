@@ -113,7 +113,7 @@ public class SettingsController : MonoBehaviour
         // value is between 0.0f and 1.0f
         // scale it to 0 to 100
         float f = value * 100f;
-        int i = (int)f;
+        int i = Mathf.RoundToInt(f);
         gameState.UserSettings.MouseTouchDragSensitivity = i;
         mouseTouchDragSensitivityText.text = i.ToString();
     }
@@ -121,7 +121,7 @@ public class SettingsController : MonoBehaviour
     private void OnDoubleClickTouchSensitivityValueChanged(float value)
     {
         float f = value * 100f;
-        int i = (int)f;
+        int i = Mathf.RoundToInt(f);
         gameState.UserSettings.DoubleClickTouchSensitivity = i;
         doubleClickTouchSensitivityText.text = i.ToString();
     }
@@ -129,7 +129,7 @@ public class SettingsController : MonoBehaviour
     private void OnRotationScreenThresholdValueChanged(float value)
     {
         float f = value * 100f;
-        int i = (int)f;
+        int i = Mathf.RoundToInt(f);
         gameState.UserSettings.RotationScreenThreshold = i;
         rotationScreenThresholdText.text = i.ToString();
     }

@@ -221,5 +221,9 @@ namespace UnityEngine {
 		public static float Clamp01(float value) {
 			return Math.Clamp(value, 0f, 1f);
 		}
+
+		public static int RoundToInt(float value) {
+			return (int)Math.Round(value);
+		}
 	}
 }

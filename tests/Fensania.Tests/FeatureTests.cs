@@ -344,6 +344,7 @@ namespace Fensania.Tests
                 Assert.Equal(new[] { "64", "7", "32" }, sliders.Select(name => run.Text(name + "Text")));
                 Assert.True(Get<Toggle>("SoundsToggle").isOn);
                 Get<Slider>("MouseTouchDragSensitivitySlider").value = 1f;
+                Get<Slider>("DoubleClickTouchSensitivitySlider").value = 0.53f;
                 Get<Toggle>("MusicToggle").isOn = false;
                 run.Click("OnNavigateBackClick");
                 run.NewGame(oneBlocks: true);
@@ -356,7 +357,7 @@ namespace Fensania.Tests
             using (GameRun run = new GameRun(dataPath: dataPath))
             {
                 run.Click("OnShowUserSettingsDialog");
-                Assert.Equal(new[] { "100", "7", "32" }, sliders.Select(name => run.Text(name + "Text")));
+                Assert.Equal(new[] { "100", "53", "32" }, sliders.Select(name => run.Text(name + "Text")));
                 Assert.False(Get<Toggle>("MusicToggle").isOn);
                 Assert.Equal("Mouse/Touch Drag Sensitivity", run.Text("MouseTouchDragSensitivityPromptText"));
             }
