@@ -33,9 +33,9 @@ namespace Fensania.Play
                 {
                     Run(words);
                 }
-                catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is NullReferenceException)
+                catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is NullReferenceException || e is TargetParameterCountException || e is TargetInvocationException)
                 {
-                    Console.WriteLine("cannot run '" + line + "': " + e.Message);
+                    Console.WriteLine("cannot run '" + line + "': " + (e.InnerException ?? e).Message);
                 }
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Fensania.Models;
 using UnityEngine;
@@ -528,6 +529,17 @@ namespace Fensania.Tests
                 Assert.All(buttons, button => Assert.NotNull(GameObject.Find(button)));
                 run.Click("OnQuitGameClick");
                 Assert.True(Application.hasQuit);
+            }
+            using (GameRun run = new GameRun("Loader"))
+            {
+                string commands = run.DataPath + "/commands.txt";
+                File.WriteAllText(commands, "seconds 3\nclick OnNavigateBackClick 1\nclick OnQuitGameClick\n");
+                StringWriter output = new StringWriter();
+                TextWriter console = Console.Out;
+                Console.SetOut(output);
+                Fensania.Play.Program.Main(new[] { commands }); // a command it cannot run is reported, and the next one runs
+                Console.SetOut(console);
+                Assert.Equal("cannot run 'click OnNavigateBackClick 1': Parameter count mismatch." + Environment.NewLine + "The game has quit." + Environment.NewLine, output.ToString());
             }
         }
 
