@@ -26,6 +26,7 @@ namespace UnityEngine {
 	public struct Touch {
 		public Vector2 position { get; set; }
 		public TouchPhase phase { get; set; }
+		public int fingerId { get; set; }
 	}
 
 	public static class Input {

@@ -97,6 +97,10 @@ namespace UnityEngine.EventSystems {
 			return false;
 		}
 
+		public bool IsPointerOverGameObject(int pointerId) {
+			return false;
+		}
+
 		private void OnEnable() {
 			current = this;
 		}

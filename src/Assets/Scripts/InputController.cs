@@ -584,7 +584,7 @@ public class InputController : MonoBehaviour
 
             // Touch input
             {
-                if (Input.touchSupported && !EventSystem.current.IsPointerOverGameObject())
+                if (Input.touchSupported && Input.touchCount > 0 && !EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId))
                 {
                     if (Input.touchCount > 0)
                     {
