@@ -289,7 +289,7 @@ namespace Fensania.Core
             Piece piece = PieceFactory.GeneratePiece((PieceKind)pieceKind, blockStack, startLocation, rotationPlane);
             blockStack.TutorialPiece.Kind = piece.Kind;
             blockStack.TutorialPiece.Plane = piece.Plane;
-            blockStack.Piece.FacingDirectionRotations = piece.FacingDirectionRotations;
+            blockStack.TutorialPiece.FacingDirectionRotations = piece.FacingDirectionRotations;
 
             if (!piece.Intersects(blockStack.Pile))
             {
