@@ -77,7 +77,7 @@ namespace Fensania.Core
             set
             {
                 pieceStartingDropSpeedSeconds = value;
-                SetPieceDropSpeedSeconds(CurrentStackLevel);
+                SetPieceDropSpeedSeconds(CurrentHeroLevel);
             }
         }
 
