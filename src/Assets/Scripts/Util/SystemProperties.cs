@@ -61,7 +61,7 @@ public class SystemProperties {
 			return true;
 		}
 		if (inputMethod.Equals(InputMethodStrings.KEYBOARD, StringComparison.InvariantCultureIgnoreCase)) {
-			if (this.isWindowsPlatform || this.isOSXPlatform) {
+			if (this.isWindowsPlatform || this.isOSXPlatform || this.isLinuxPlatform) {
 				return true;
 			}
 		}
